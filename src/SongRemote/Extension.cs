@@ -37,9 +37,9 @@ namespace SongRemote
             if (bgFilePath != null)
             {
                 var bgURI = new Uri(bgFilePath);
-                // Extension matching uses Contains on the array, so it is case-sensitive: ".MP4"
-                // will not match ".mp4" unless listed.
-                if (videoExtensions.Contains(Path.GetExtension(bgFilePath)))
+                // Extensions are matched without regard to case, as Windows file names are: ".MP4"
+                // matches ".mp4".
+                if (videoExtensions.Contains(Path.GetExtension(bgFilePath), StringComparer.OrdinalIgnoreCase))
                 {
                     var i = new VideoDrawing();
                     i.Player = new MediaPlayer();
@@ -53,7 +53,7 @@ namespace SongRemote
                     i.Player.Clock = tl.CreateClock();
                     m.Background = new DrawingBrush(i);
                 }
-                else if (imageExtensions.Contains(Path.GetExtension(bgFilePath)))
+                else if (imageExtensions.Contains(Path.GetExtension(bgFilePath), StringComparer.OrdinalIgnoreCase))
                 {
                     var bgImage = new BitmapImage(bgURI);
                     m.Background = new ImageBrush(bgImage);
