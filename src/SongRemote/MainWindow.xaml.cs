@@ -456,14 +456,28 @@ namespace SongRemote
         {
             try
             {
+                // A video background loops forever, so its clock is stopped and its player closed
+                // before the brush is dropped; else every started song leaves a player decoding.
                 if (this.Dispatcher.CheckAccess())
                 {
+                    if ((this.Background as DrawingBrush)?.Drawing is VideoDrawing video)
+                    {
+                        video.Player.Clock.Controller.Stop();
+                        video.Player.Clock = null;
+                        video.Player.Close();
+                    }
                     this.Background = Brushes.Black;
                 }
                 else
                 {
                     this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                     {
+                        if ((this.Background as DrawingBrush)?.Drawing is VideoDrawing video)
+                        {
+                            video.Player.Clock.Controller.Stop();
+                            video.Player.Clock = null;
+                            video.Player.Close();
+                        }
                         this.Background = Brushes.Black;
                     }));
                 }
