@@ -594,16 +594,17 @@ namespace SongRemote
                 INetFwOpenPort openPort;
                 INetFwProfile firewallProfile;
 
-                // If the firewall manager cannot be created, firewallManager stays null and the
-                // later CurrentProfile access throws. That exception is caught and logged by the
-                // outer handler.
+                // If the firewall manager cannot be created, that error is logged and no port is
+                // opened.
                 try
                 {
                     firewallManagerType = Type.GetTypeFromProgID("HNetCfg.FwMgr");
                     firewallManager = (INetFwMgr)Activator.CreateInstance(firewallManagerType);
                 }
-                catch
+                catch (Exception e)
                 {
+                    Utility.HandleException(e);
+                    return;
                 }
 
                 openPortType = Type.GetTypeFromProgID("HNetCfg.FWOpenPort");
@@ -642,6 +643,9 @@ namespace SongRemote
                 setHttp.StartInfo.CreateNoWindow = true;
 
                 setHttp.Start();
+                // Close does not close the redirected input, so it is closed first.
+                setHttp.StandardInput.Close();
+                setHttp.Close();
             }
             catch (Exception e)
             {
