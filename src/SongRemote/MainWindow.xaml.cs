@@ -153,7 +153,7 @@ namespace SongRemote
         {
             try
             {
-                var invalidGUIDresult = System.Windows.MessageBox.Show("An invalid Community ID was specified. Click the 'Get Community ID' button if you do not know your community ID.\n\nSong Remote will now close", "Invalid Community ID", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error, System.Windows.MessageBoxResult.OK);
+                System.Windows.MessageBox.Show("An invalid Community ID was specified. Click the 'Get Community ID' button if you do not know your community ID.\n\nSong Remote will now close", "Invalid Community ID", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error, System.Windows.MessageBoxResult.OK);
             }
             catch (Exception e)
             {
