@@ -41,17 +41,17 @@ namespace SongRemote
                 // matches ".mp4".
                 if (videoExtensions.Contains(Path.GetExtension(bgFilePath), StringComparer.OrdinalIgnoreCase))
                 {
-                    var i = new VideoDrawing();
-                    i.Player = new MediaPlayer();
+                    var videoDrawing = new VideoDrawing();
+                    videoDrawing.Player = new MediaPlayer();
                     // A unit rect is enough because the DrawingBrush stretches the drawing to fill
                     // the window.
-                    i.Rect = new System.Windows.Rect(0, 0, 1, 1);
+                    videoDrawing.Rect = new System.Windows.Rect(0, 0, 1, 1);
                     var tl = new MediaTimeline(bgURI);
                     tl.RepeatBehavior = System.Windows.Media.Animation.RepeatBehavior.Forever;
                     // The clock drives playback; assigning it starts the looping video without
                     // calling Play.
-                    i.Player.Clock = tl.CreateClock();
-                    m.Background = new DrawingBrush(i);
+                    videoDrawing.Player.Clock = tl.CreateClock();
+                    m.Background = new DrawingBrush(videoDrawing);
                 }
                 else if (imageExtensions.Contains(Path.GetExtension(bgFilePath), StringComparer.OrdinalIgnoreCase))
                 {
